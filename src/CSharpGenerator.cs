@@ -4,6 +4,8 @@ using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
 
 namespace DBCodeGenerator {
+    public delegate void OnStubComplete(string procname);
+
     public class CSharpGenerator {
         public const string RETURNTYPE_DS = "DataSet";
         public const string RETURNTYPE_BOOL = "bool";
