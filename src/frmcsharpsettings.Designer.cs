@@ -146,6 +146,7 @@ namespace DBCodeGenerator
 			this.btnext.TabIndex = 5;
 			this.btnext.Text = "Exit";
 			this.btnext.UseVisualStyleBackColor = true;
+			this.btnext.Click += this.btnext_Click;
 			this.btnsav.Location = new System.Drawing.Point(7, 491);
 			this.btnsav.Name = "btnsav";
 			this.btnsav.Size = new System.Drawing.Size(108, 23);
@@ -261,7 +262,7 @@ namespace DBCodeGenerator
 		{
 			this.prgbar.Increment(1);
 			this.stdCount++;
-			this.lblprgmsg.Text = this.prgbar.Maximum.ToString() + " of " + this.stdCount.ToString();
+			this.lblprgmsg.Text = this.stdCount.ToString() + " of " + this.prgbar.Maximum.ToString();
 		}
 
 		private void BindProc()
@@ -324,6 +325,11 @@ namespace DBCodeGenerator
 		private void frmcsharpsettings_Load(object sender, EventArgs e)
 		{
 			this.cmballdb.DataSource = this.csharp.GetAllDbs();
+		}
+
+		private void btnext_Click(object sender, EventArgs e)
+		{
+			this.Close();
 		}
 
 		private void btngetlst_Click(object sender, EventArgs e)
