@@ -84,6 +84,7 @@ class Session(TcpClient client)
             Username = user,
             Password = Encoding.Unicode.GetString(password),
             Database = database == "" ? "postgres" : database,
+            Pooling = false,
         };
         var connection = new NpgsqlConnection(builder.ConnectionString);
         try

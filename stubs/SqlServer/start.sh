@@ -7,7 +7,7 @@ here=$(cd "$(dirname "$0")" && pwd)
 port=${SQLSERVER_PORT:-1433}
 pg_ctlcluster 15 main status >/dev/null 2>&1 || pg_ctlcluster 15 main start
 for db in postgres template1; do
-    runuser -u postgres -- psql -q -v ON_ERROR_STOP=1 -d "$db" < "$here/setup.sql"
+    PGOPTIONS=--client-min-messages=warning runuser -u postgres -- psql -q -v ON_ERROR_STOP=1 -d "$db" < "$here/setup.sql"
 done
 listening() { (exec 3<>"/dev/tcp/localhost/$port") 2>/dev/null; }
 if ! listening; then
