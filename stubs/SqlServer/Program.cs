@@ -254,9 +254,10 @@ class Tokens
         {
             w.Write(0);
             w.Write((ushort)0x0001);
-            if (IsInt(type))
-                w.Write(new byte[] { 0x26, (byte)(type == typeof(long) ? 8 : 4) });
-            else if (type == typeof(bool))
+            byte width = Width(type);
+            if (width > 1)
+                w.Write(new byte[] { 0x26, width });
+            else if (width == 1)
                 w.Write(new byte[] { 0x68, 1 });
             else
             {
@@ -273,16 +274,20 @@ class Tokens
         for (int i = 0; i < values.Length; i++)
         {
             object value = values[i];
-            Type type = columns[i].Type;
-            bool isNull = value is DBNull;
-            if (type == typeof(long))
-                WriteN(isNull, 8, () => w.Write(Convert.ToInt64(value)));
-            else if (IsInt(type))
-                WriteN(isNull, 4, () => w.Write(Convert.ToInt32(value)));
-            else if (type == typeof(bool))
-                WriteN(isNull, 1, () => w.Write((bool)value));
-            else if (isNull)
-                w.Write(ulong.MaxValue);
+            byte width = Width(columns[i].Type);
+            if (width > 0)
+                w.Write(value is DBNull ? (byte)0 : width);
+            if (value is DBNull)
+            {
+                if (width == 0)
+                    w.Write(ulong.MaxValue);
+            }
+            else if (width == 8)
+                w.Write(Convert.ToInt64(value));
+            else if (width == 4)
+                w.Write(Convert.ToInt32(value));
+            else if (width == 1)
+                w.Write((bool)value);
             else
             {
                 byte[] text = Encoding.Unicode.GetBytes(Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture)!);
@@ -297,14 +302,11 @@ class Tokens
         }
     }
 
-    static bool IsInt(Type type) => type == typeof(int) || type == typeof(short) || type == typeof(long);
-
-    void WriteN(bool isNull, byte length, Action write)
-    {
-        w.Write(isNull ? (byte)0 : length);
-        if (!isNull)
-            write();
-    }
+    /// <summary>
+    /// The value's byte width on the wire: 8 or 4 for INTN, 1 for BITN, 0 for NVARCHAR(MAX) text.
+    /// </summary>
+    static byte Width(Type type) =>
+        type == typeof(long) ? (byte)8 : type == typeof(int) || type == typeof(short) ? (byte)4 : type == typeof(bool) ? (byte)1 : (byte)0;
 
     void BVarChar(string text)
     {
