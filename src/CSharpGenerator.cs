@@ -41,7 +41,7 @@ namespace DBCodeGenerator {
         public CSharpGenerator()
         {
             // Connects once at construction; on failure this is null and both procedure-reading
-            // methods then fail on it.
+            // methods then throw, saying the login is needed.
             CurrentServer = GetMsSqlServer(GlobalSettings.Uname, GlobalSettings.Password, GlobalSettings.ServerName);
 
             // A no-op handler keeps the event non-null, so ReadDatabases raises it without a null
@@ -73,6 +73,8 @@ namespace DBCodeGenerator {
         {
 
             List<CustomStoredProcedure> result = new List<CustomStoredProcedure>();
+            if (CurrentServer == null)
+                throw new InvalidOperationException(@"You need to login to the database server!");
             Database myDatabase = CurrentServer.Databases[SelectedDatabase];
             foreach (StoredProcedure myStoredProcedure in myDatabase.StoredProcedures)
             {
@@ -93,6 +95,8 @@ namespace DBCodeGenerator {
         public void ReadDatabases()
         {
             // Read all stored procedure
+            if (CurrentServer == null)
+                throw new InvalidOperationException(@"You need to login to the database server!");
             Database myDatabase = CurrentServer.Databases[SelectedDatabase];
             // Holds the last stub after the loop; it stays null when the database has no user
             // procedures, and then no class is generated.

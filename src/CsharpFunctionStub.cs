@@ -109,13 +109,11 @@ namespace DBCodeGenerator
                 // Starts the body on a new line after the [FUNCTION_BODY] placeholder.
                 sqlparamstub.AppendLine("");
                 // For Name "id" and type Int this emits: SqlParameter sqlp_id = new
-                // SqlParameter("@id", SqlDbType.Int); then the value binding and the list add. The
-                // SMO SqlDataType name is written as a SqlDbType member, so the output compiles
-                // only where the two enums share that name.
+                // SqlParameter("@id", SqlDbType.Int); then the value binding and the list add.
                 foreach (StubParam sp in Parameters)
                 {
                     //create sqlparam
-                    sqlparamstub.AppendLine("\t\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + sp.DataType.SqlDataType+ ");");
+                    sqlparamstub.AppendLine("\t\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + GetSqlDbType(sp.DataType) + ");");
                     //bind value to sqlparam
                     sqlparamstub.AppendLine("\t\t\tsqlp_" + sp.Name + ".Value =" + sp.Name + ";");
                     //Add params to sqlparams list
@@ -164,7 +162,7 @@ namespace DBCodeGenerator
                 foreach (StubParam sp in Parameters)
                 {
                     //create sqlparam
-                    sqlparamstub.AppendLine("\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + sp.DataType.SqlDataType+ ");");
+                    sqlparamstub.AppendLine("\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + GetSqlDbType(sp.DataType) + ");");
                     //bind value to sqlparam
                     sqlparamstub.AppendLine("\t\tsqlp_" + sp.Name + ".Value =" + sp.Name + ";");
                     //Add params to sqlparams list
@@ -211,7 +209,7 @@ namespace DBCodeGenerator
                 foreach (StubParam sp in Parameters)
                 {
                     //create sqlparam
-                    sqlparamstub.AppendLine("\t\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + sp.DataType.SqlDataType+ ");");
+                    sqlparamstub.AppendLine("\t\t\tSqlParameter sqlp_" + sp.Name + " = new SqlParameter(\"@" + sp.Name + "\", SqlDbType." + GetSqlDbType(sp.DataType) + ");");
                     //bind value to sqlparam
                     sqlparamstub.AppendLine("\t\t\tsqlp_" + sp.Name + ".Value =" + sp.Name + ";");
                     //Add params to sqlparams list
@@ -240,7 +238,7 @@ namespace DBCodeGenerator
             switch(type.SqlDataType)
             {
                 case SqlDataType.BigInt:
-                    ctype = "int";
+                    ctype = "long";
                     break;
                 case SqlDataType.Binary:
                     ctype = "byte[]";
@@ -249,7 +247,7 @@ namespace DBCodeGenerator
                     ctype = "bool";
                     break;
                 case SqlDataType.Char:
-					ctype = "char";
+					ctype = "string";
                     break;
                 case SqlDataType.Date:
                     ctype = "DateTime";
@@ -267,7 +265,7 @@ namespace DBCodeGenerator
                     ctype = "decimal";
                     break;
                 case SqlDataType.Float:
-                    ctype = "float";
+                    ctype = "double";
                     break;
                 // "unknown" and "userdefined" go into the signature as literal text.
                 case SqlDataType.Geography:
@@ -303,7 +301,7 @@ namespace DBCodeGenerator
                 case SqlDataType.None:
                     break;
                 case SqlDataType.Numeric:
-                    ctype = "uint";
+                    ctype = "decimal";
                     break;
                 case SqlDataType.Real:
                     ctype = "float";
@@ -327,7 +325,7 @@ namespace DBCodeGenerator
                     ctype = "DateTime";
                     break;
                 case SqlDataType.Timestamp:
-                    ctype = "DateTime";
+                    ctype = "byte[]";
                     break;
                 case SqlDataType.TinyInt:
                     ctype = "int";
@@ -364,6 +362,27 @@ namespace DBCodeGenerator
                     break;
            }
             return ctype;
+        }
+
+        /// <summary>
+        /// Names the SqlDbType member for an SMO type. The SMO name is kept where SqlDbType has
+        /// a member of the same name.
+        /// </summary>
+        private string GetSqlDbType(DataType type)
+        {
+            switch (type.SqlDataType)
+            {
+                case SqlDataType.NVarCharMax:
+                case SqlDataType.SysName:
+                    return "NVarChar";
+                case SqlDataType.VarCharMax:
+                    return "VarChar";
+                case SqlDataType.VarBinaryMax:
+                    return "VarBinary";
+                case SqlDataType.Numeric:
+                    return "Decimal";
+            }
+            return type.SqlDataType.ToString();
         }
 
         private string GetQueryTemplate()
@@ -480,7 +499,7 @@ namespace DBCodeGenerator
 
         /// <summary>
         /// Writes one class holding all pending stubs to FileName, then writes the connection
-        /// helper in the same namespace.
+        /// helper in the same namespace. A file that can't be written throws.
         /// </summary>
         public void GenerateClass(string className, string filenamespace)
         {
@@ -501,20 +520,19 @@ namespace DBCodeGenerator
                 tempstub = tempstub.Replace(CLASS_NAME, className);
                 tempstub = tempstub.Replace(NAMESPACE, filenamespace);
                 tempstub = tempstub.Replace(CLASS_BODY, fstub);
-                // Append mode adds this class after anything already in FileName; it does not
-                // overwrite the file.
-                fs = File.Open(FileName, FileMode.Append);
+                // Create mode overwrites FileName, so saving again gives one copy of the class.
+                fs = File.Open(FileName, FileMode.Create);
                 sw = new StreamWriter(fs);
                 sw.Write(tempstub);
                 sw.Close();
                 fs.Close();
-                // Runs only if the class file was written without an exception. Each call appends
-                // another copy of the connection template.
+                // Runs only if the class file was written without an exception. Each call
+                // overwrites the connection file.
                 GenerateBaseConnectionClass(filenamespace);
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             finally
             {
@@ -528,8 +546,8 @@ namespace DBCodeGenerator
         }
 
         /// <summary>
-        /// Appends the connection template, with its namespace filled in, to SQLServerConnection.cs
-        /// in the working directory.
+        /// Writes the connection template, with its namespace filled in, to SQLServerConnection.cs
+        /// in the working directory, in place of what that file held.
         /// </summary>
         private void GenerateBaseConnectionClass(string classnamespace)
         {
@@ -541,7 +559,7 @@ namespace DBCodeGenerator
             {
                 fstub = GetBaseConnectionTemplate();
                 fstub = fstub.Replace(NAMESPACE, classnamespace);
-                fs = File.Open(connectionbasefilename, FileMode.Append);
+                fs = File.Open(connectionbasefilename, FileMode.Create);
                 sw = new StreamWriter(fs);
                 sw.Write(fstub);
                 sw.Close();
@@ -549,7 +567,7 @@ namespace DBCodeGenerator
             }
             catch (Exception ex)
             {
-
+                throw;
             }
             finally
             {

@@ -34,7 +34,7 @@ namespace DBCodeGenerator
             this.btnlogin.Text = "Login";
             this.btnlogin.UseVisualStyleBackColor = true;
             this.btnlogin.Click += new System.EventHandler(this.btnlogin_Click);
-            this.btnlogin.KeyUp += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyUp);
+            this.btnlogin.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyDown);
             // 
             // label2
             // 
@@ -69,7 +69,7 @@ namespace DBCodeGenerator
             this.txtlogin.Name = "txtlogin";
             this.txtlogin.Size = new System.Drawing.Size(146, 20);
             this.txtlogin.TabIndex = 1;
-            this.txtlogin.KeyUp += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyUp);
+            this.txtlogin.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyDown);
             // 
             // txtpwd
             // 
@@ -78,7 +78,7 @@ namespace DBCodeGenerator
             this.txtpwd.PasswordChar = '*';
             this.txtpwd.Size = new System.Drawing.Size(155, 20);
             this.txtpwd.TabIndex = 2;
-            this.txtpwd.KeyUp += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyUp);
+            this.txtpwd.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyDown);
             // 
             // cmbservers
             // 
@@ -87,7 +87,7 @@ namespace DBCodeGenerator
             this.cmbservers.Name = "cmbservers";
             this.cmbservers.Size = new System.Drawing.Size(226, 21);
             this.cmbservers.TabIndex = 0;
-            this.cmbservers.KeyUp += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyUp);
+            this.cmbservers.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyDown);
             // 
             // frmmssqllogin
             // 
@@ -109,7 +109,7 @@ namespace DBCodeGenerator
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
             this.Text = "Login MS Sql Server";
             this.Load += new System.EventHandler(this.frmmssqllogin_Load);
-            this.KeyUp += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyUp);
+            this.KeyDown += new System.Windows.Forms.KeyEventHandler(this.frmmssqllogin_KeyDown);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -58,7 +58,7 @@ namespace DBCodeGenerator
                 DataTable tbl = new DataTable();
                 // All three values are trimmed, so a password with leading or trailing spaces is
                 // sent without them.
-                formatedconnstr = string.Format(connectionstring, cmbservers.Text.Trim(), txtlogin.Text.Trim(), txtpwd.Text.Trim());
+                formatedconnstr = new SqlConnectionStringBuilder { DataSource = cmbservers.Text.Trim(), UserID = txtlogin.Text.Trim(), Password = txtpwd.Text.Trim() }.ConnectionString;
                 conn = new SqlConnection(formatedconnstr);
                 conn.Open();
                 // Login counts as successful only if this query returns at least one row.
@@ -131,9 +131,9 @@ namespace DBCodeGenerator
 
         /// <summary>
         /// Wired to the form, the button, both text boxes and the combo box, so Enter in any of
-        /// them starts a login.
+        /// them starts a login. Key-down, so the Enter that closes an error box starts none.
         /// </summary>
-        private void frmmssqllogin_KeyUp(object sender, KeyEventArgs e)
+        private void frmmssqllogin_KeyDown(object sender, KeyEventArgs e)
         {
             if (e.KeyCode == Keys.Return)
             {

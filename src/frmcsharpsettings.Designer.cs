@@ -258,21 +258,38 @@ namespace DBCodeGenerator
 			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
+		// Raised on the Save thread; the controls change on their own thread, while the window is open.
 		private void csharp_StubComplete(string procname)
 		{
-			this.prgbar.Increment(1);
-			this.stdCount++;
-			this.lblprgmsg.Text = this.stdCount.ToString() + " of " + this.prgbar.Maximum.ToString();
+			if (this.IsHandleCreated)
+				this.Invoke((MethodInvoker)delegate
+				{
+					this.prgbar.Increment(1);
+					this.stdCount++;
+					this.lblprgmsg.Text = this.stdCount.ToString() + " of " + this.prgbar.Maximum.ToString();
+				});
 		}
 
 		private void BindProc()
 		{
 			this.csharp.SelectedDatabase = this.cmballdb.SelectedItem.ToString();
-			this.csharp.GetStoredProc();
+			try
+			{
+				this.csharp.GetStoredProc();
+			}
+			catch (Exception ex)
+			{
+				MessageBox.Show(ex.Message, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				return;
+			}
 			this.allprocs = this.csharp.StordProcData;
-			this.gvstroedproc.DataSource = this.allprocs;
-			this.prgbar.Maximum = this.allprocs.Count;
-			this.lblmsglst.Text = "Found " + this.allprocs.Count.ToString();
+			if (this.IsHandleCreated)
+				this.Invoke((MethodInvoker)delegate
+				{
+					this.gvstroedproc.DataSource = this.allprocs;
+					this.prgbar.Maximum = this.allprocs.Count;
+					this.lblmsglst.Text = "Found " + this.allprocs.Count.ToString();
+				});
 		}
 
 		private void btnsav_Click(object sender, EventArgs e)
@@ -315,11 +332,26 @@ namespace DBCodeGenerator
 			this.csharp.ClassName = this.txtclassname.Text;
 			this.csharp.StordProcData = this.allprocs;
 			this.csharp.SelectedDatabase = this.cmballdb.SelectedItem.ToString();
-			this.csharp.ReadDatabases();
-			this.prgbar.Value = 0;
-			this.stdCount = 0;
-			this.lblprgmsg.Text = "";
-			MessageBox.Show("Successfully Generated!", "Success", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+			string failure = null;
+			try
+			{
+				this.csharp.ReadDatabases();
+			}
+			catch (Exception ex)
+			{
+				failure = ex.Message;
+			}
+			if (this.IsHandleCreated)
+				this.Invoke((MethodInvoker)delegate
+				{
+					this.prgbar.Value = 0;
+					this.stdCount = 0;
+					this.lblprgmsg.Text = "";
+				});
+			if (failure != null)
+				MessageBox.Show(failure, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+			else
+				MessageBox.Show("Successfully Generated!", "Success", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 		}
 
 		private void frmcsharpsettings_Load(object sender, EventArgs e)
@@ -334,6 +366,15 @@ namespace DBCodeGenerator
 
 		private void btngetlst_Click(object sender, EventArgs e)
 		{
+			if (this.cmballdb.SelectedItem == null)
+			{
+				MessageBox.Show("You need to login to the database server!", "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
+				return;
+			}
+			if (this.tbind.IsAlive)
+			{
+				return;
+			}
 			this.lblmsglst.Text = "Looking for stored procedures in " + this.cmballdb.SelectedItem.ToString();
 			this.tbind = new Thread(this.BindProc);
 			this.tbind.Start();

@@ -1,4 +1,3 @@
-using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -50,12 +49,19 @@ namespace DBCodeGenerator.Tests
         }
 
         [Fact]
-        public void WrongPasswordIsRefusedWithTheServersMessage()
+        public void WrongPasswordIsRefusedWithAnErrorBox()
         {
-            string format = TestPlace.Get<string>(new frmmssqllogin(), "connectionstring");
-            var connection = new SqlConnection(string.Format(format, TestPlace.Server, TestPlace.Login, "wrong"));
-            var error = Assert.Throws<SqlException>(() => connection.Open());
-            Assert.Equal("Login failed for user 'sa'.", error.Errors[0].Message);
+            GlobalSettings.Password = null;
+            var form = new frmmssqllogin();
+            form.Show();
+            TestPlace.Get<ComboBox>(form, "cmbservers").Text = TestPlace.Server;
+            TestPlace.Get<TextBox>(form, "txtlogin").Text = TestPlace.Login;
+            TestPlace.Get<TextBox>(form, "txtpwd").Text = "wrong";
+            object accepted = null;
+            Assert.Single(TestPlace.ClosingMessageBoxes(() => accepted = TestPlace.Call(form, "Authenticate")));
+            Assert.False((bool)accepted);
+            Assert.Null(GlobalSettings.Password);
+            form.Dispose();
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
@@ -60,18 +61,49 @@ namespace DBCodeGenerator.Tests
                 generator.ClassName = "ShopCalls";
                 generator.clNamespace = "Shop";
                 generator.ReadDatabases();
-
                 Assert.Equal(new[] { "1 of 3", "2 of 3", "3 of 3" }, progress);
+                // Saving again writes each file anew.
+                generator.ReadDatabases();
+
                 string code = File.ReadAllText("ShopCalls.cs");
                 Assert.Contains("namespace Shop", code);
                 Assert.Contains("public bool get_getcustomers()", code);
                 Assert.Contains("public DataSet get_getorders(bool active,Int32 customerid)", code);
-                Assert.Contains("public object get_addnote(Int32 id,DateTime at,string note)", code);
+                Assert.Contains("public object get_addnote(string owner,long total,string code,Int32 id,DateTime at,string note)", code);
                 Assert.Contains("SqlParameter sqlp_at = new SqlParameter(\"@at\", SqlDbType.DateTime);", code);
                 var options = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll" }, "ShopCalls.dll");
                 CompilerResults results = new CSharpCodeProvider().CompileAssemblyFromFile(options, "ShopCalls.cs", "SQLServerConnection.cs");
                 Assert.Empty(results.Errors.Cast<CompilerError>().Where(e => !e.IsWarning).Select(e => e.ToString()));
             }
+        }
+
+        [Fact]
+        public void SaveThatCannotWriteTheClassFileShowsAnError()
+        {
+            using (frmcsharpsettings form = ListProcedures())
+            {
+                TestPlace.Get<TextBox>(form, "txtclassname").Text = "ShopCalls";
+                TestPlace.Get<TextBox>(form, "txtnamespace").Text = "Shop";
+                Directory.CreateDirectory("ShopCalls.cs");
+                Assert.Equal(new[] { "Error" }, TestPlace.ClosingMessageBoxes(() => TestPlace.Call(form, "Func_Generate")));
+            }
+        }
+
+        [Fact]
+        public void WithoutALoginGetListAndReadingProceduresSayALoginIsNeeded()
+        {
+            GlobalSettings.ServerName = "";
+            frmcsharpsettings form = null;
+            var boxes = TestPlace.ClosingMessageBoxes(() =>
+            {
+                form = new frmcsharpsettings();
+                form.Show();
+                TestPlace.Get<Button>(form, "btngetlst").PerformClick();
+            });
+            Assert.Equal(new[] { "Error", "Error", "Error" }, boxes);
+            var error = Assert.Throws<InvalidOperationException>(() => TestPlace.Get<CSharpGenerator>(form, "csharp").GetStoredProc());
+            Assert.Equal("You need to login to the database server!", error.Message);
+            form.Dispose();
         }
 
         [Fact]

@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.IO;
+using System.Linq;
 using System.Reflection;
+using System.Windows.Forms;
 using Xunit;
 
 // The program keeps its files in the working folder and its login in static settings.
@@ -39,9 +42,10 @@ namespace DBCodeGenerator.Tests
                 return;
             Run(null, "DROP DATABASE IF EXISTS " + Database);
             Run(null, "CREATE DATABASE " + Database);
-            Run(Database, "CREATE PROCEDURE GetCustomers() LANGUAGE sql AS $$ SELECT 1 $$;"
+            Run(Database, "CREATE DOMAIN sysname AS varchar(128);"
+                + "CREATE PROCEDURE GetCustomers() LANGUAGE sql AS $$ SELECT 1 $$;"
                 + "CREATE PROCEDURE GetOrders(CustomerId int, Active bit) LANGUAGE sql AS $$ SELECT 1 $$;"
-                + "CREATE PROCEDURE AddNote(Note varchar, At timestamp, Id int) LANGUAGE sql AS $$ SELECT 1 $$");
+                + "CREATE PROCEDURE AddNote(Note varchar, At timestamp, Id int, Code char(5), Total bigint, Owner sysname) LANGUAGE sql AS $$ SELECT 1 $$");
             databaseMade = true;
         }
 
@@ -62,9 +66,24 @@ namespace DBCodeGenerator.Tests
             return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
-        public static void Call(object owner, string method)
+        public static object Call(object owner, string method)
         {
-            owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, null);
+            return owner.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(owner, null);
+        }
+
+        /// <summary>
+        /// Runs the action, closing each message box that it shows, and gives their captions in order.
+        /// </summary>
+        public static List<string> ClosingMessageBoxes(Action action)
+        {
+            var captions = new List<string>();
+            using (var timer = new Timer { Interval = 50 })
+            {
+                timer.Tick += (s, e) => Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList().ForEach(f => { captions.Add(f.Text); f.Close(); });
+                timer.Start();
+                action();
+            }
+            return captions;
         }
     }
 }
