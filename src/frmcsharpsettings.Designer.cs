@@ -258,16 +258,21 @@ namespace DBCodeGenerator
 			Control.CheckForIllegalCrossThreadCalls = false;
 		}
 
-		// Raised on the Save thread; the controls change on their own thread, while the window is open.
-		private void csharp_StubComplete(string procname)
+		// The worker threads change the controls through here, on the controls' own thread, while the window is open.
+		private void ChangeControls(MethodInvoker change)
 		{
 			if (this.IsHandleCreated)
-				this.Invoke((MethodInvoker)delegate
-				{
-					this.prgbar.Increment(1);
-					this.stdCount++;
-					this.lblprgmsg.Text = this.stdCount.ToString() + " of " + this.prgbar.Maximum.ToString();
-				});
+				this.Invoke(change);
+		}
+
+		private void csharp_StubComplete(string procname)
+		{
+			this.ChangeControls(delegate
+			{
+				this.prgbar.Increment(1);
+				this.stdCount++;
+				this.lblprgmsg.Text = this.stdCount.ToString() + " of " + this.prgbar.Maximum.ToString();
+			});
 		}
 
 		private void BindProc()
@@ -283,13 +288,12 @@ namespace DBCodeGenerator
 				return;
 			}
 			this.allprocs = this.csharp.StordProcData;
-			if (this.IsHandleCreated)
-				this.Invoke((MethodInvoker)delegate
-				{
-					this.gvstroedproc.DataSource = this.allprocs;
-					this.prgbar.Maximum = this.allprocs.Count;
-					this.lblmsglst.Text = "Found " + this.allprocs.Count.ToString();
-				});
+			this.ChangeControls(delegate
+			{
+				this.gvstroedproc.DataSource = this.allprocs;
+				this.prgbar.Maximum = this.allprocs.Count;
+				this.lblmsglst.Text = "Found " + this.allprocs.Count.ToString();
+			});
 		}
 
 		private void btnsav_Click(object sender, EventArgs e)
@@ -341,13 +345,12 @@ namespace DBCodeGenerator
 			{
 				failure = ex.Message;
 			}
-			if (this.IsHandleCreated)
-				this.Invoke((MethodInvoker)delegate
-				{
-					this.prgbar.Value = 0;
-					this.stdCount = 0;
-					this.lblprgmsg.Text = "";
-				});
+			this.ChangeControls(delegate
+			{
+				this.prgbar.Value = 0;
+				this.stdCount = 0;
+				this.lblprgmsg.Text = "";
+			});
 			if (failure != null)
 				MessageBox.Show(failure, "Error", MessageBoxButtons.OK, MessageBoxIcon.Hand);
 			else
