@@ -44,7 +44,7 @@ namespace DBCodeGenerator {
             // methods then throw, saying the login is needed.
             CurrentServer = GetMsSqlServer(GlobalSettings.Uname, GlobalSettings.Password, GlobalSettings.ServerName);
 
-            // A no-op handler keeps the event non-null, so ReadDatabases raises it without a null
+            // A no-op handler keeps the event non-null, so GenerateClass raises it without a null
             // check when nobody subscribes.
             StubComplete = stcomplete;
         }
@@ -78,7 +78,7 @@ namespace DBCodeGenerator {
             Database myDatabase = CurrentServer.Databases[SelectedDatabase];
             foreach (StoredProcedure myStoredProcedure in myDatabase.StoredProcedures)
             {
-                // Same system-object filter as ReadDatabases, so the two walks see the same
+                // Same system-object filter as GenerateClass, so the two walks see the same
                 // procedures.
                 if (!myStoredProcedure.IsSystemObject)
                 {
@@ -92,7 +92,7 @@ namespace DBCodeGenerator {
             StordProcData = result;
         }
 
-        public void ReadDatabases()
+        public void GenerateClass()
         {
             // Read all stored procedure
             if (CurrentServer == null)

@@ -339,7 +339,7 @@ namespace DBCodeGenerator
 			string failure = null;
 			try
 			{
-				this.csharp.ReadDatabases();
+				this.csharp.GenerateClass();
 			}
 			catch (Exception ex)
 			{

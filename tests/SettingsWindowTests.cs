@@ -60,10 +60,10 @@ namespace DBCodeGenerator.Tests
                 generator.Prefix = "get";
                 generator.ClassName = "ShopCalls";
                 generator.clNamespace = "Shop";
-                generator.ReadDatabases();
+                generator.GenerateClass();
                 Assert.Equal(new[] { "1 of 3", "2 of 3", "3 of 3" }, progress);
                 // Saving again writes each file anew.
-                generator.ReadDatabases();
+                generator.GenerateClass();
 
                 string code = File.ReadAllText("ShopCalls.cs");
                 Assert.Contains("namespace Shop", code);
