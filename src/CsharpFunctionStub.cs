@@ -62,15 +62,15 @@ namespace DBCodeGenerator
         /// </summary>
         public void GenerateFunction()
         {
-            if (ReturnType == "DataSet")
+            if (ReturnType == CSharpGenerator.RETURNTYPE_DS)
             {
                 WriteQueryFunction();
             }
-            else if (ReturnType == "bool")
+            else if (ReturnType == CSharpGenerator.RETURNTYPE_BOOL)
             {
                 WriteNonQueryFunction();
             }
-            else if (ReturnType == "object")
+            else if (ReturnType == CSharpGenerator.RETURNTYPE_SINGLEVALUE)
             {
                 WriteScalarFunction();
             }
