@@ -139,9 +139,9 @@ namespace DBCodeGenerator {
                     // Ensures one underscore joins prefix and name: "get" and "get_" both yield
                     // "get_Orders" for procedure Orders. Prefix must not be null.
                     if (Prefix.EndsWith("_"))
-                        cSharpFuncStub.FunctionName = Prefix + myStoredProcedure.Name.ToString();
+                        cSharpFuncStub.FunctionName = Prefix + myStoredProcedure.Name;
                     else
-                        cSharpFuncStub.FunctionName = Prefix + "_" + myStoredProcedure.Name.ToString();
+                        cSharpFuncStub.FunctionName = Prefix + "_" + myStoredProcedure.Name;
 
                     cSharpFuncStub.Parameters = sp;
                     cSharpFuncStub.stdProcname = myStoredProcedure.Name;

@@ -530,10 +530,6 @@ namespace DBCodeGenerator
                 // overwrites the connection file.
                 GenerateBaseConnectionClass(filenamespace);
             }
-            catch (Exception ex)
-            {
-                throw;
-            }
             finally
             {
                 // Closing a stream again after the close in the try block has no effect. The close
@@ -564,10 +560,6 @@ namespace DBCodeGenerator
                 sw.Write(fstub);
                 sw.Close();
                 fs.Close();
-            }
-            catch (Exception ex)
-            {
-                throw;
             }
             finally
             {

@@ -330,7 +330,7 @@ namespace DBCodeGenerator
 
 		private void Func_Generate()
 		{
-			this.allprocs = (this.gvstroedproc.DataSource as List<CustomStoredProcedure>);
+			this.allprocs = this.gvstroedproc.DataSource as List<CustomStoredProcedure>;
 			this.csharp.Prefix = this.txtclsprefix.Text;
 			this.csharp.clNamespace = this.txtnamespace.Text;
 			this.csharp.ClassName = this.txtclassname.Text;
@@ -400,7 +400,6 @@ namespace DBCodeGenerator
 
 		private void gvstroedproc_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
 		{
-			DataGridViewComboBoxCell cb = this.gvstroedproc.Rows[e.RowIndex].Cells[1] as DataGridViewComboBoxCell;
 		}
 	}
 }
