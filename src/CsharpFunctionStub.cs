@@ -395,9 +395,9 @@ namespace DBCodeGenerator
                 // Resolved against the working directory, so the templates folder must sit beside
                 // the current directory.
                 FileStream fs = File.OpenRead(@"templates\csharptquery.template");
-                StreamReader sw = new StreamReader(fs);
-                cconnstub += sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                cconnstub += sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
@@ -412,9 +412,9 @@ namespace DBCodeGenerator
             try
             {
                 FileStream fs = File.OpenRead(@"templates\csharptscalar.template");
-                StreamReader sw = new StreamReader(fs);
-                cconnstub += sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                cconnstub += sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
@@ -431,9 +431,9 @@ namespace DBCodeGenerator
             try
             {
                 FileStream fs = File.OpenRead(@"templates\connectionbase.template");
-                StreamReader sw = new StreamReader(fs);
-                cconnstub = sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                cconnstub = sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
@@ -448,9 +448,9 @@ namespace DBCodeGenerator
             try
             {
                 FileStream fs = File.OpenRead(@"templates\csharptnonquery.template");
-                StreamReader sw = new StreamReader(fs);
-                cconnstub += sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                cconnstub += sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
@@ -465,9 +465,9 @@ namespace DBCodeGenerator
             try
             {
                 FileStream fs = File.OpenRead(@"templates\filebase.template");
-                StreamReader sw = new StreamReader(fs);
-                cconnstub = sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                cconnstub = sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
@@ -486,9 +486,9 @@ namespace DBCodeGenerator
             try
             {
                 FileStream fs = File.OpenRead(tempfilename);
-                StreamReader sw = new StreamReader(fs);
-                tstub = sw.ReadToEnd();
-                sw.Close();
+                StreamReader sr = new StreamReader(fs);
+                tstub = sr.ReadToEnd();
+                sr.Close();
                 fs.Close();
             }
             catch (Exception exc)
