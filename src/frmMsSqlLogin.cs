@@ -21,7 +21,6 @@ namespace DBCodeGenerator
 
 
         private SqlConnection conn = null;
-        private string connectionstring = "Server={0};User Id={1}; Password={2};";
         public frmmssqllogin()
         {
             InitializeComponent();

@@ -191,7 +191,6 @@ namespace DBCodeGenerator
 			this.gvstroedproc.Size = new System.Drawing.Size(492, 234);
 			this.gvstroedproc.TabIndex = 4;
 			this.gvstroedproc.CellContentClick += this.gvstroedproc_CellContentClick;
-			this.gvstroedproc.RowsAdded += this.gvstroedproc_RowsAdded;
 			this.colprocname.DataPropertyName = "Name";
 			this.colprocname.HeaderText = "Stored Procedure Name";
 			this.colprocname.Name = "colprocname";
@@ -396,10 +395,6 @@ namespace DBCodeGenerator
 			{
 				cb.DroppedDown = true;
 			}
-		}
-
-		private void gvstroedproc_RowsAdded(object sender, DataGridViewRowsAddedEventArgs e)
-		{
 		}
 	}
 }
